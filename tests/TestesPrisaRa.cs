@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using prisaRa.Classes;
 using Xunit;
@@ -27,10 +28,18 @@ namespace prisaRa.Tests
             return Convert.ToInt32(lote.getLotes().Rows[0]["cod"]);
         }
 
+        // The connection a data class's Banco still holds: null once Desconecta has closed it.
+        private static object conexao(object classe)
+        {
+            object banco = classe.GetType().GetField("banco", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(classe);
+            return typeof(Banco).GetField("con", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(banco);
+        }
+
         [Fact]
         public void IncluiEBuscaAnimal()
         {
             Assert.True(animal.incluir(7, "Mimosa", "BR7", 1, "mansa"));
+            Assert.Null(conexao(animal));
             DataRow r = animal.getAnimal("7").Rows[0];
             Assert.Equal("Mimosa", r["nome"]);
             Assert.Equal("BR7", r["xBov"]);
@@ -61,6 +70,7 @@ namespace prisaRa.Tests
         {
             animal.incluir(7, "Mimosa", "BR7", 1, "");
             Assert.True(animal.atualiza(7, "Estrela", "BR9", 0, "vendida"));
+            Assert.Null(conexao(animal));
             DataRow r = animal.getAnimal("7").Rows[0];
             Assert.Equal(new object[] { "Estrela", "BR9", 0, "vendida" }, new[] { r["nome"], r["xBov"], Convert.ToInt32(r["sexo"]), r["obs"] });
         }
@@ -70,6 +80,7 @@ namespace prisaRa.Tests
         {
             Assert.True(lote.incluir("janeiro"));
             Assert.True(lote.incluir("fevereiro"));
+            Assert.Null(conexao(lote));
             DataTable lotes = lote.getLotes();
             Assert.Equal(new object[] { "fevereiro", "janeiro" }, lotes.Rows.Cast<DataRow>().Select(r => r["descricao"]));
         }
@@ -82,6 +93,7 @@ namespace prisaRa.Tests
             int fevereiro = novoLote("fevereiro");
             Assert.Equal(0, pesagem.buscaRepetido(7, janeiro).Rows.Count);
             Assert.True(pesagem.incluir(7, new DateTime(2026, 1, 10), janeiro, 350.5));
+            Assert.Null(conexao(pesagem));
             Assert.Equal(1, pesagem.buscaRepetido(7, janeiro).Rows.Count);
             Assert.Equal(0, pesagem.buscaRepetido(7, fevereiro).Rows.Count);
 
@@ -108,6 +120,7 @@ namespace prisaRa.Tests
             int cod = novoLote("janeiro");
             pesagem.incluir(7, DateTime.Today, cod, 350.5);
             Assert.True(pesagem.excluir(Convert.ToInt32(lote.getLote(cod).Rows[0]["cod"])));
+            Assert.Null(conexao(pesagem));
             Assert.Equal(0, lote.getLote(cod).Rows.Count);
         }
 
@@ -131,6 +144,7 @@ namespace prisaRa.Tests
             int cod = novoLote("janeiro");
             pesagem.incluir(7, DateTime.Today, cod, 350.5);
             Assert.True(lote.limpaBanco());
+            Assert.Null(conexao(lote));
             Assert.Equal(0, animal.getAnimais().Rows.Count + lote.getLotes().Rows.Count + pesagem.buscaRepetido(7, cod).Rows.Count);
         }
 

@@ -18,7 +18,9 @@ namespace prisaRa.Classes
             {
                 string sqlt = "insert into animal(nrAnimal, nome, xBov, sexo, obs)";
                 sqlt += " values (@nrAnimal, @nome, @xBov, @sexo, @obs)";
-                return banco.ExecuteNonQuery(sqlt, new object[] { "@nrAnimal", nrAnimal, "@nome", nome, "@xBov", xBov, "@sexo", sexo, "@obs", obs });
+                bool ret = banco.ExecuteNonQuery(sqlt, new object[] { "@nrAnimal", nrAnimal, "@nome", nome, "@xBov", xBov, "@sexo", sexo, "@obs", obs });
+                banco.Desconecta();
+                return ret;
             }
             else
                 return false;
@@ -42,7 +44,9 @@ namespace prisaRa.Classes
             if (banco.Conecta())
             {
                 string sqlt = "update animal set nome=@nome, xBov=@xBov, sexo=@sexo, obs=@obs where nrAnimal=@nrAnimal";
-                return banco.ExecuteNonQuery(sqlt, new object[] { "@nrAnimal", nrAnimal, "@nome", nome, "@xBov", xBov, "@sexo", sexo, "@obs", obs });
+                bool ret = banco.ExecuteNonQuery(sqlt, new object[] { "@nrAnimal", nrAnimal, "@nome", nome, "@xBov", xBov, "@sexo", sexo, "@obs", obs });
+                banco.Desconecta();
+                return ret;
             }
             else
                 return false;

@@ -107,6 +107,7 @@ namespace prisaRa.Classes
             }
             catch ( Exception ex)
             {
+                System.Console.WriteLine("Erro execute query: " + ex.Message);
                 return false;
             }
 

@@ -20,7 +20,9 @@ namespace prisaRa.Classes
             {
                 string SQL = "insert into lote(descricao)";
                 SQL += " values (@descricao)";
-                return banco.ExecuteNonQuery(SQL, "@descricao", descricao);
+                bool ret = banco.ExecuteNonQuery(SQL, "@descricao", descricao);
+                banco.Desconecta();
+                return ret;
             }
             return false;
         }
@@ -68,7 +70,9 @@ namespace prisaRa.Classes
                 SQL = "delete from lote";
                 banco.ExecuteNonQuery(SQL);
                 SQL = "delete from animal";
-                return banco.ExecuteNonQuery(SQL);
+                bool ret = banco.ExecuteNonQuery(SQL);
+                banco.Desconecta();
+                return ret;
             }
             return false;
         }

@@ -21,7 +21,9 @@ namespace prisaRa.Classes
             {
                 string SQL = "insert into evento(nrAnimal, data, lote, peso)";
                 SQL += " values (@nrAnimal, @data, @lote, @peso)";
-                return banco.ExecuteNonQuery(SQL, "@nrAnimal", nrAnimal, "@data", data, "@lote", lote, "@peso", peso);
+                bool ret = banco.ExecuteNonQuery(SQL, "@nrAnimal", nrAnimal, "@data", data, "@lote", lote, "@peso", peso);
+                banco.Desconecta();
+                return ret;
             }
             return false;
         }
@@ -32,7 +34,9 @@ namespace prisaRa.Classes
             {
                 string SQL = "delete from evento";
                 SQL += " where cod=@cod";
-                return banco.ExecuteNonQuery(SQL, "@cod", cod);
+                bool ret = banco.ExecuteNonQuery(SQL, "@cod", cod);
+                banco.Desconecta();
+                return ret;
             }
             return false;
         }
@@ -59,12 +63,12 @@ namespace prisaRa.Classes
             string SQL;
             if (banco.Conecta())
             {
-                // Over no rows SUM gives NULL, which arrives as DBNull rather than null, so the
-                // check below passes.
+                // Over no rows SUM gives NULL, which arrives as DBNull, so the conversion below
+                // fails and gives 0.0.
                 SQL = "select sum(peso) as soma from evento where lote =" + lote.ToString();
                 banco.ExecuteQuery(SQL, out dtbResultado);
                 banco.Desconecta();
-                if (dtbResultado.Rows[0]["soma"] != null)
+                if (dtbResultado.Rows.Count >= 1)
                 {
                     double i;
                     try
