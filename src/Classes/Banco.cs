@@ -86,17 +86,17 @@ namespace prisaRa.Classes
         /// <summary>
         /// Método que executa uma busca de consulta no Banco e retorna o result dentro de uma tabela
         /// </summary>
-        /// <param name="SqlCe">Comando sql</param>
+        /// <param name="sql">Comando sql</param>
         /// <param name="dt">Tabela com a consulta efetuada</param>
         /// <param name="parametros">Valores que aparecem no sql</param>
         /// <returns>Verdadeiro ou falso caso a consulta ocorra com sucesso</returns>
-        public bool ExecuteQuery(string SqlCe, out DataTable dt, params object[] parametros)
+        public bool ExecuteQuery(string sql, out DataTable dt, params object[] parametros)
         {
             dt = new DataTable();
 
             try
             {
-                SqlCeCommand cmd = new SqlCeCommand(SqlCe, this.con);
+                SqlCeCommand cmd = new SqlCeCommand(sql, this.con);
                 cmd.Transaction = this.trans;
                 for (int i = 0; i < parametros.Length; i += 2)
                     cmd.Parameters.AddWithValue(parametros[i].ToString(), parametros[i + 1]);
@@ -113,11 +113,11 @@ namespace prisaRa.Classes
 
         }
 
-        public bool ExecuteNonQuery(string SqlCe, params object[] parametros)
+        public bool ExecuteNonQuery(string sql, params object[] parametros)
         {
             try
             {
-                SqlCeCommand cmd = new SqlCeCommand(SqlCe, this.con);
+                SqlCeCommand cmd = new SqlCeCommand(sql, this.con);
                 cmd.Transaction = this.trans;
                 for (int i = 0; i < parametros.Length; i += 2)
                 {
