@@ -70,16 +70,16 @@ namespace prisaRa.Classes
                 banco.Desconecta();
                 if (dtbResultado.Rows.Count >= 1)
                 {
-                    double i;
+                    double peso;
                     try
                     {
-                        i = Convert.ToDouble(dtbResultado.Rows[0]["soma"]);
+                        peso = Convert.ToDouble(dtbResultado.Rows[0]["soma"]);
                     }
                     catch
                     {
-                        i = 0.0;
+                        peso = 0.0;
                     }
-                    return i;
+                    return peso;
                 }
             }
             return 0.0;
@@ -98,16 +98,16 @@ namespace prisaRa.Classes
                 banco.Desconecta();
                 if (dtbResultado.Rows.Count >= 1)
                 {
-                    double i;
+                    double peso;
                     try
                     {
-                        i = Convert.ToDouble(dtbResultado.Rows[0]["soma"]);
+                        peso = Convert.ToDouble(dtbResultado.Rows[0]["soma"]);
                     }
                     catch
                     {
-                        i = 0.0;
+                        peso = 0.0;
                     }
-                    return i;
+                    return peso;
                 }
             }
             return 0.0;
@@ -126,16 +126,16 @@ namespace prisaRa.Classes
                 banco.Desconecta();
                 if (dtbResultado.Rows.Count >= 1)
                 {
-                    double i;
+                    double peso;
                     try
                     {
-                        i = Convert.ToDouble(dtbResultado.Rows[0]["soma"]);
+                        peso = Convert.ToDouble(dtbResultado.Rows[0]["soma"]);
                     }
                     catch
                     {
-                        i = 0.0;
+                        peso = 0.0;
                     }
-                    return i;
+                    return peso;
                 }
             }
             return 0.0;
