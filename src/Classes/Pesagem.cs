@@ -119,8 +119,7 @@ namespace prisaRa.Classes
             string SQL;
             if (banco.Conecta())
             {
-                // Same handling as getPesoMax. With weights 350.5 and 410 this gives 350.5, and an
-                // empty batch also gives 0.0.
+                // Same handling as getPesoMax: an empty batch also gives 0.0.
                 SQL = "select min(peso) as soma from evento where lote =" + lote.ToString();
                 banco.ExecuteQuery(SQL, out dtbResultado);
                 banco.Desconecta();
